@@ -57,7 +57,7 @@ namespace Torritix.SupportAssist.Client.Plugin.TechnicianToolkit
         {
             Logger.Info(TTKAgent.ServiceName + " Technician Tool Kit Plugin Started.");
             // Runs on the thread pool so the host's start call returns without waiting for
-            // diagnostics; exceptions from ProcessRequest are not observed here.
+            // diagnostics; ProcessRequest logs their failure itself.
             Task.Run(() => ProcessRequest());
         }
 
@@ -74,14 +74,21 @@ namespace Torritix.SupportAssist.Client.Plugin.TechnicianToolkit
 
         private void ProcessRequest()
         {
-            // The link passed on the command line; Convert.ToString turns a null value into an
-            // empty string.
-            var urlFromCLI = TTKAgent.DynamicValueGet(TTKArgs);
-            var uiPlugin = DependencyContainer.GetService<IPluginResolver>().GetExternalPlugin(TTKAgent, typeof(IUIPlugin), EServiceType.Core) as IUIPlugin;
-            var correlationId = Guid.NewGuid().ToString();
-            // Blocks this worker thread until diagnostics finish, so the dispose event below is
-            // raised only after the run completes.
-            uiPlugin.RunHardwareDiagnosticsAsync(Convert.ToString(urlFromCLI), correlationId).ConfigureAwait(false).GetAwaiter().GetResult();
+            try
+            {
+                // The link passed on the command line; Convert.ToString turns a null value into an
+                // empty string.
+                var urlFromCLI = TTKAgent.DynamicValueGet(TTKArgs);
+                var uiPlugin = DependencyContainer.GetService<IPluginResolver>().GetExternalPlugin(TTKAgent, typeof(IUIPlugin), EServiceType.Core) as IUIPlugin;
+                var correlationId = Guid.NewGuid().ToString();
+                // Blocks this worker thread until diagnostics finish, so the dispose event below is
+                // raised only after the run completes or fails.
+                uiPlugin.RunHardwareDiagnosticsAsync(Convert.ToString(urlFromCLI), correlationId).ConfigureAwait(false).GetAwaiter().GetResult();
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("Technician Tool Kit diagnostics failed.", ex);
+            }
 
             var disposeTtkHangler = new EventManagerArgs(null)
             {

@@ -58,6 +58,7 @@ namespace Torritix.SupportAssist.Client.Logger
     public interface ILogger
     {
         void Info(string message);
+        void Error(string message, Exception exception);
     }
 
     public static class LogManager
@@ -70,6 +71,7 @@ namespace Torritix.SupportAssist.Client.Logger
         private record ConsoleLogger(Type Type) : ILogger
         {
             public void Info(string message) => Console.WriteLine($"{Type.Name}: {message}");
+            public void Error(string message, Exception exception) => Console.WriteLine($"{Type.Name}: {message} {exception}");
         }
     }
 }

@@ -7,6 +7,7 @@ using Torritix.Client.Framework.Interfaces;
 using Torritix.SupportAssist.Client.DomainModel;
 using Torritix.SupportAssist.Client.Plugin.TechnicianToolkit;
 using Torritix.SupportAssist.Client.ServiceRegistry;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace TechnicianToolkitTests
@@ -59,6 +60,20 @@ namespace TechnicianToolkitTests
             Assert.Contains("TechnicianToolkit: Agent Technician Tool Kit Plugin Started.", output);
             Assert.Contains($"link '{link ?? ""}', correlation id ", output);
             Guid.Parse(output.Split("correlation id ")[1].Trim());
+        }
+
+        [Fact]
+        public async Task StartLogsAFailedLookupAndStillRaisesDispose()
+        {
+            var plugin = new TechnicianToolkit(_agent);
+            TechnicianToolkit.DependencyContainer = new ServiceCollection().BuildServiceProvider();
+            var raised = new TaskCompletionSource<string>();
+            _agent.EventRaised += (eventName, sender, args) => raised.SetResult(eventName);
+
+            plugin.OnStartPlugin();
+
+            Assert.Equal("DisposeTechnicianToolkit", await raised.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+            Assert.Contains("Technician Tool Kit diagnostics failed. System.NullReferenceException", _output.ToString());
         }
 
         [Fact]
