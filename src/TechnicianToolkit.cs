@@ -90,7 +90,7 @@ namespace Torritix.SupportAssist.Client.Plugin.TechnicianToolkit
                 Logger.Error("Technician Tool Kit diagnostics failed.", ex);
             }
 
-            var disposeTtkHangler = new EventManagerArgs(null)
+            var disposeTtkArgs = new EventManagerArgs(null)
             {
                 EventName = "DisposeTechnicianToolkit",
                 Tag = "DisposeTechnicianToolkit"
@@ -101,7 +101,7 @@ namespace Torritix.SupportAssist.Client.Plugin.TechnicianToolkit
             Task.Run(() =>
             {
                 //Disposing the TTK after completing the Diagnostics
-                TTKAgent.RaiseEvent("DisposeTechnicianToolkit", this, disposeTtkHangler, false);
+                TTKAgent.RaiseEvent("DisposeTechnicianToolkit", this, disposeTtkArgs, false);
             });
         }
     }
